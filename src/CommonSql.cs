@@ -1,6 +1,5 @@
-using FS.FrameWork.Models;
-using FS.FrameWork.Management;
-using FS.HISFC.Models.RADT;
+using Neusoft.FrameWork.Models;
+using Neusoft.HISFC.Models.RADT;
 
 namespace HISPre.Bussiness
 {

@@ -1,4 +1,3 @@
-using Neusoft.FrameWork.Management;
 using Neusoft.HISFC.Models.Registration;
 using HISPre.DataBaseHelp;
 using Neusoft.HISFC.Models.Base;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Neusoft.FrameWork.Management;
 using Neusoft.HISFC.Models.Base;
 using System.Data;
 using HISPre.DataBaseHelp;

@@ -3,17 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using HISPre.DataBaseHelp;
-using Neusoft.FrameWork.Management;
 using Neusoft.FrameWork.Models;
 using Neusoft.FrameWork.Function;
 using Neusoft.HISFC.Models.Base;
-using Neusoft.HISFC.Models.Fee.Outpatient;
-using Neusoft.HISFC.Models.Fee;
 using Neusoft.HISFC.Models.Registration;
 using Neusoft.HISFC.Models.Account;
 using Neusoft.HISFC.Models.RADT;
-using Neusoft.HISFC.Models.Constant;
-using Neusoft.HISFC.Models;
 
 
 namespace HISPre.Bussiness.HISBussiness

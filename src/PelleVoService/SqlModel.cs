@@ -1,6 +1,6 @@
-using FS.FrameWork.Models;
-using FS.HISFC.Models.Base;
-using FS.HISFC.Models.Registration;
+using Neusoft.FrameWork.Models;
+using Neusoft.HISFC.Models.Base;
+using Neusoft.HISFC.Models.Registration;
 
 namespace HISPre.Bussiness.PelleVoService
 {

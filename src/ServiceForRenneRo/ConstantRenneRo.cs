@@ -1,5 +1,5 @@
-using FS.HISFC.Models.RADT;
-using FS.HISFC.Models.Base;
+using Neusoft.HISFC.Models.RADT;
+using Neusoft.HISFC.Models.Base;
 namespace HISPre.Bussiness.ServiceForRenneRo
 {
     /// <summary>

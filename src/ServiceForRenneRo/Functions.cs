@@ -1,5 +1,5 @@
 using System.Collections;
-using FS.FrameWork.Models;
+using Neusoft.FrameWork.Models;
 
 namespace HISPre.Bussiness.ServiceForRenneRo
 {
