@@ -1,6 +1,6 @@
 // Part of the Oracle stand-in (PostgreSQL 15 with orafce): rewrites the few Oracle forms in this
-// project's SQL that PostgreSQL can't parse. DataExecHelp passes every statement through it; the SQL
-// in the project's files stays as written.
+// project's SQL that PostgreSQL can't parse or reads otherwise. DataExecHelp passes every statement
+// through it; the SQL in the project's files stays as written.
 using System.Text.RegularExpressions;
 
 namespace HISPre.OracleStandIn
@@ -15,6 +15,8 @@ namespace HISPre.OracleStandIn
             sql = Regex.Replace(sql, @"\b(\w+)\.nextval\b", m => "nextval('" + m.Groups[1].Value.ToLowerInvariant() + "')", Opt);
             // bare sysdate -> orafce's sysdate()
             sql = Regex.Replace(sql, @"\bsysdate\b(?!\s*\()", "sysdate()", Opt);
+            // to_date('', ...): Oracle reads '' as NULL, orafce would give year 1 BC
+            sql = Regex.Replace(sql, @"\bto_date\(\s*''\s*,", "to_date(null,", Opt);
             // where rownum = 1 -> limit 1
             sql = Regex.Replace(sql, @"\bwhere\s+rownum\s*=\s*1\b", "limit 1", Opt);
             // insert into t a ( -> insert into t as a (

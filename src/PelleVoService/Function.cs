@@ -92,10 +92,10 @@ namespace HISPre.Bussiness.PelleVoService
                             if (string.IsNullOrEmpty(Sex))
                             {
                                 // Takes the character at index 16 of an 18-character number,
-                                // otherwise the one at index 13. A number shorter than 14
+                                // otherwise the last one, at index 14. A number shorter than 15
                                 // characters throws here, and that exception is caught and logged
                                 // below.
-                                Sex = IdenNO.Length == 18 ? IdenNO.Substring(16, 1) : IdenNO.Substring(13, 1);
+                                Sex = IdenNO.Length == 18 ? IdenNO.Substring(16, 1) : IdenNO.Substring(14, 1);
                                 // An odd digit maps to "1" and an even digit to "2". Any other
                                 // character, such as a trailing X, matches no case and is passed
                                 // on unchanged as the sex.
@@ -999,10 +999,10 @@ values
         {
             string ZJHM = hs["ZJHM"].ToString().Trim();
             // Same rule as in GetPatientInfoByIdenNO: index 16 for 18 characters, otherwise index
-            // 13. A shorter number throws, and this method has no catch.
-            string strSex = ZJHM.Length == 18 ? ZJHM.Substring(16, 1) : ZJHM.Substring(13, 1);
-            // An odd digit gives "1" and an even digit gives "2". Any other character is left as
-            // it is.
+            // 14. A shorter number throws, and this method has no catch.
+            string strSex = ZJHM.Length == 18 ? ZJHM.Substring(16, 1) : ZJHM.Substring(14, 1);
+            // An odd digit gives "M" and an even digit gives "F", as com_patientinfo stores them. Any
+            // other character is left as it is.
             switch (strSex)
             {
                 case "1":
@@ -1010,21 +1010,21 @@ values
                 case "5":
                 case "7":
                 case "9":
-                    strSex = "1";
+                    strSex = "M";
                     break;
                 case "2":
                 case "4":
                 case "6":
                 case "8":
                 case "0":
-                    strSex = "2";
+                    strSex = "F";
                     break;
             }
             Neusoft.HISFC.Models.Account.AccountCard cardInfo = new Neusoft.HISFC.Models.Account.AccountCard();
             cardInfo.Patient.PID.CardNO = "";
             cardInfo.Patient.Name = hs["HZXM"].ToString();
             cardInfo.Patient.Birthday = DateTime.Parse(hs["HZSR"].ToString());
-            // The sex stored here is "1" or "2", taken from the ID number.
+            // The sex stored here is "M" or "F", taken from the ID number.
             cardInfo.Patient.Sex.ID = strSex;
             cardInfo.Patient.IDCard = hs["ZJHM"].ToString();
             cardInfo.Patient.IDCardType.ID = "01";
