@@ -22,6 +22,31 @@ namespace HISPre.Tests
             return prefix + RunId + Interlocked.Increment(ref counter);
         }
 
+        /// <summary>A patient with one card; returns the patient's card_no.</summary>
+        public static string Patient(string idenNo, string sex, string phone, string markNo, string markType)
+        {
+            string cardNo = NewId("P");
+            Exec("insert into com_patientinfo (card_no, name, birthday, sex_code, idenno, home, home_tel, pact_code, pact_name) "
+                + "values ($1, $2, '1980-05-06', $3, $4, '测试地址', $5, '1', '普通')", cardNo, "患者" + cardNo, sex, idenNo, phone);
+            if (markNo != null)
+            {
+                Card(cardNo, markNo, markType, 1);
+            }
+            return cardNo;
+        }
+
+        public static void Card(string cardNo, string markNo, string markType, int state)
+        {
+            Exec("insert into fin_opb_accountcard (card_no, markno, type, state) values ($1, $2, $3, $4)", cardNo, markNo, markType, state);
+        }
+
+        /// <summary>A card on the health-card platform stand-in's file.</summary>
+        public static void PlatformCard(string cardNumber, string idenNo, string name, string sex, string phone)
+        {
+            System.IO.File.AppendAllText(Environment.GetEnvironmentVariable("HEALTHCARD_STORE"),
+                string.Join("\t", cardNumber, idenNo, name, sex, "1975-07-08", phone, phone, "平台地址", "平台地址", "") + "\n");
+        }
+
         public static int Exec(string sql, params object[] values)
         {
             using (NpgsqlConnection connection = new NpgsqlConnection(DataExecHelp.ConnectionString))
