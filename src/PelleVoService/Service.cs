@@ -317,7 +317,7 @@ namespace HISPre.Bussiness.PelleVoService
                                     </ResultData>";
                 if (HsRegTranNo.ContainsKey(TranNo) == true)
                 {
-                    this.ReturnMessage = string.Format(strResult, "3", "挂号正在处理，请稍后！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+                    this.ReturnMessage = string.Format(strResult, "3", "挂号正在处理，请稍后！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
                 }
                 else
                 {
@@ -390,12 +390,12 @@ namespace HISPre.Bussiness.PelleVoService
                     {
                         if (decimal.Parse(schemaHashtable["rlmt"].ToString()) < 1)
                         {
-                            this.ReturnMessage = string.Format(strResult, "1", "挂号失败,无限额！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+                            this.ReturnMessage = string.Format(strResult, "1", "挂号失败,无限额！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+
+                            HsRegTranNo.Remove(TranNo);
+
+                            return "0";
                         }
-
-                        HsRegTranNo.Remove(TranNo);
-
-                        return "0";
                     }
 
 
@@ -403,7 +403,7 @@ namespace HISPre.Bussiness.PelleVoService
 
                     if (cardHashtable == null || cardHashtable.Count <= 0)
                     {
-                        this.ReturnMessage = string.Format(strResult, "1", "挂号失败,卡号无效！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+                        this.ReturnMessage = string.Format(strResult, "1", "挂号失败,卡号无效！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
                         HsRegTranNo.Remove(TranNo);
                         return "0";
                     }
@@ -411,7 +411,7 @@ namespace HISPre.Bussiness.PelleVoService
                     infoHashtable = Function.GetPatientInfoByCardNO(cardHashtable["card_no"].ToString());
                     if (infoHashtable == null || infoHashtable.Count == 0)
                     {
-                        this.ReturnMessage = string.Format(strResult, "1", "挂号失败！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+                        this.ReturnMessage = string.Format(strResult, "1", "挂号失败！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
                         HsRegTranNo.Remove(TranNo);
                         return "0";
                     }
@@ -468,7 +468,7 @@ namespace HISPre.Bussiness.PelleVoService
                     }
                     else
                     {
-                        this.ReturnMessage = string.Format(strResult, "1", "挂号失败！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+                        this.ReturnMessage = string.Format(strResult, "1", "挂号失败！", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
                     }
                     HsRegTranNo.Remove(TranNo);
                 }

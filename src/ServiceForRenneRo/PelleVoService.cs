@@ -666,7 +666,7 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                     List<Neusoft.HISFC.Models.Registration.RegLevel> list = outPatientManage.QueryRegLevel(typeID);//查询挂号级别单位
                     if (list != null && list.Count > 0)
                     {
-                        register.RegLvlFee.RegLevel = list[0];
+                        register.RegLvlFee.RegLevel = register.DoctorInfo.Templet.RegLevel = list[0];
                     }
                 }
 
@@ -809,7 +809,7 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                     List<Neusoft.HISFC.Models.Registration.RegLevel> list = outPatientManage.QueryRegLevel(typeID);//查询挂号级别单位
                     if (list != null && list.Count > 0)
                     {
-                        register.RegLvlFee.RegLevel = list[0];
+                        register.RegLvlFee.RegLevel = register.DoctorInfo.Templet.RegLevel = list[0];
                     }
                 }
 
