@@ -47,6 +47,27 @@ namespace HISPre.Tests
                 string.Join("\t", cardNumber, idenNo, name, sex, "1975-07-08", phone, phone, "平台地址", "平台地址", "") + "\n");
         }
 
+        /// <summary>A registration level with a fee row for pact 1: reg 1, check 2, diagnosis 10, additional 3.</summary>
+        public static string Level(bool special, int isDefault, int emergency)
+        {
+            string code = NewId("L");
+            Exec("insert into fin_opr_reglevel (reglevl_code, reglevl_name, valid_state, is_special, is_default, is_emergency) "
+                + "values ($1, $2, '1', $3, $4, $5)", code, "级别" + code, special ? "1" : "0", isDefault, emergency);
+            Exec("insert into fin_opr_regfeeonpact (pact_code, reglevl_code, reg_fee, chck_fee, diag_fee, oth_fee) values ('1', $1, 1, 2, 10, 3)", code);
+            return code;
+        }
+
+        /// <summary>Today's schedule (schema_type 0 a department's, 1 a doctor's); returns its id.</summary>
+        public static string Schedule(string level, string schemaType, string dept, string doct, int regLmt, int speLmt)
+        {
+            string id = NewId("SC");
+            Exec("insert into fin_opr_schema (id, schema_type, see_date, noon_code, dept_code, dept_name, doct_code, doct_name, reg_lmt, reged, "
+                + "valid_flag, begin_time, end_time, tel_lmt, tel_reged, tel_reging, spe_lmt, spe_reged, order_no, reglevl_code, reglevl_name) "
+                + "values ($1, $2, current_date, '1', $3, '科室' || $3, $4, '医生' || $4, $5, 0, '1', current_date + time '08:00', "
+                + "current_date + time '12:00', 0, 0, 0, $6, 0, 0, $7, '级别' || $7)", id, schemaType, dept, doct, regLmt, speLmt, level);
+            return id;
+        }
+
         public static int Exec(string sql, params object[] values)
         {
             using (NpgsqlConnection connection = new NpgsqlConnection(DataExecHelp.ConnectionString))
