@@ -31,7 +31,8 @@ class Program
         }
 
         MethodInfo method = type.GetMethods().First(m => m.Name == methodName
-            && m.GetParameters().Count(p => !p.IsOut && p.ParameterType != typeof(Hashtable)) == values.Count);
+            && m.GetParameters().Count(p => !p.IsOut && p.ParameterType != typeof(Hashtable)) == values.Count
+            && m.GetParameters().All(p => p.IsOut || p.ParameterType == typeof(Hashtable) || p.ParameterType == typeof(string) || p.ParameterType.IsPrimitive));
         ParameterInfo[] parameters = method.GetParameters();
         object[] callArgs = new object[parameters.Length];
         int next = 0;
@@ -43,7 +44,12 @@ class Program
         }
 
         object target = method.IsStatic ? null : Activator.CreateInstance(type);
-        Console.WriteLine(method.Invoke(target, callArgs));
+        object result = method.Invoke(target, callArgs);
+        foreach (object item in result is IEnumerable list && !(result is string) ? list.Cast<object>() : new[] { result })
+        {
+            // a framework entity prints as its code and name
+            Console.WriteLine(item is Neusoft.FrameWork.Models.NeuObject entity ? entity.ID + " " + entity.Name : item);
+        }
         for (int i = 0; i < parameters.Length; i++)
         {
             if (parameters[i].IsOut) Console.WriteLine(parameters[i].Name + ": " + callArgs[i]);

@@ -11,16 +11,6 @@ namespace HISPre.Tests
 {
     public class CardTests
     {
-        private static Hashtable Hs(params string[] pairs)
-        {
-            Hashtable hs = new Hashtable();
-            for (int i = 0; i < pairs.Length; i += 2)
-            {
-                hs[pairs[i]] = pairs[i + 1];
-            }
-            return hs;
-        }
-
         /// <summary>An 18-digit ID number no other test uses; the digit at index 16 gives the sex.</summary>
         private static string NewIdenNo(bool male)
         {
@@ -30,7 +20,7 @@ namespace HISPre.Tests
 
         private static Hashtable CardHs(string idenNo, string markNo, string markType)
         {
-            return Hs("IdenNO", idenNo, "Sex", "男", "PatientName", "新患者", "Birthday", "1991-02-03", "Address", "杭州",
+            return Db.Hs("IdenNO", idenNo, "Sex", "男", "PatientName", "新患者", "Birthday", "1991-02-03", "Address", "杭州",
                 "Mobile", "13600000000", "Tel", "0571", "markno", markNo, "marktype", markType, "UserId", "U1");
         }
 
@@ -41,7 +31,7 @@ namespace HISPre.Tests
             string cardNo = Db.Patient(idenNo, "M", null, Db.NewId("H"), "Health_CARD");
             Service service = new Service();
 
-            Assert.Equal("0", service.IDCardCheck(Hs("IdenNO", idenNo, "Sex", "", "PatientName", "x", "Mobile", "13911112222")));
+            Assert.Equal("0", service.IDCardCheck(Db.Hs("IdenNO", idenNo, "Sex", "", "PatientName", "x", "Mobile", "13911112222")));
 
             Assert.Contains("<ResultMark>1</ResultMark><PatientId>" + cardNo + "</PatientId>", service.ReturnMessage);
             Assert.Contains("<Sex>男</Sex>", service.ReturnMessage);
@@ -56,7 +46,7 @@ namespace HISPre.Tests
             Db.PlatformCard(Db.NewId("PF"), idenNo, "平台患者", "2", "010-1234");
             Service service = new Service();
 
-            Assert.Equal("0", service.IDCardCheck(Hs("IdenNO", idenNo, "Sex", "", "PatientName", "平台患者", "Mobile", "1")));
+            Assert.Equal("0", service.IDCardCheck(Db.Hs("IdenNO", idenNo, "Sex", "", "PatientName", "平台患者", "Mobile", "1")));
 
             Assert.Contains("<ResultMark>1</ResultMark>", service.ReturnMessage);
             Assert.Contains("<PatientName>平台患者</PatientName><Sex>女</Sex><Birthday>1975-07-08</Birthday>", service.ReturnMessage);
@@ -70,11 +60,11 @@ namespace HISPre.Tests
             Db.Exec("insert into fs_local_cbmd values ($1)", insured);
             Service service = new Service();
 
-            service.IDCardCheck(Hs("IdenNO", insured, "Sex", "男", "PatientName", "x", "Mobile", ""));
+            service.IDCardCheck(Db.Hs("IdenNO", insured, "Sex", "男", "PatientName", "x", "Mobile", ""));
             Assert.Contains("<ResultMark>0</ResultMark>", service.ReturnMessage);
             Assert.Contains("<PactID>2</PactID><PactName>居民医保</PactName>", service.ReturnMessage);
 
-            service.IDCardCheck(Hs("IdenNO", NewIdenNo(true), "Sex", "男", "PatientName", "x", "Mobile", ""));
+            service.IDCardCheck(Db.Hs("IdenNO", NewIdenNo(true), "Sex", "男", "PatientName", "x", "Mobile", ""));
             Assert.Contains("<PactID>1</PactID><PactName>普通</PactName>", service.ReturnMessage);
         }
 
@@ -171,7 +161,7 @@ namespace HISPre.Tests
             string longMan = NewIdenNo(true);
             foreach (string idenNo in new[] { shortMan, shortWoman, longMan })
             {
-                Assert.True(Function.CreateCardPatInfoForBreak(Hs("ZJHM", idenNo, "HZXM", "预约患者", "HZSR", "1949-12-31", "LXDH", "131"), true));
+                Assert.True(Function.CreateCardPatInfoForBreak(Db.Hs("ZJHM", idenNo, "HZXM", "预约患者", "HZSR", "1949-12-31", "LXDH", "131"), true));
             }
             Assert.Equal("M", Db.Scalar("select sex_code from com_patientinfo where idenno = $1", shortMan));
             Assert.Equal("F", Db.Scalar("select sex_code from com_patientinfo where idenno = $1", shortWoman));
@@ -179,7 +169,7 @@ namespace HISPre.Tests
             Assert.Equal("Card_No", Db.Scalar("select type from fin_opb_accountcard where card_no = $1", Function.cardNO));
 
             Service service = new Service();
-            service.IDCardCheck(Hs("IdenNO", shortWoman, "Sex", "", "PatientName", "x", "Mobile", ""));
+            service.IDCardCheck(Db.Hs("IdenNO", shortWoman, "Sex", "", "PatientName", "x", "Mobile", ""));
             Assert.Contains("<Sex>女</Sex>", service.ReturnMessage);
         }
 
@@ -192,14 +182,14 @@ namespace HISPre.Tests
             string cardNo = Db.Patient(idenNo, "M", "135", markNo, "Card_No");
             string code, msg;
 
-            string byCard = kiosk.GetCardInfo(Hs("CardNo", markNo, "CardType", "1"), out code, out msg);
+            string byCard = kiosk.GetCardInfo(Db.Hs("CardNo", markNo, "CardType", "1"), out code, out msg);
             Assert.Equal("2", code);
             Assert.StartsWith("<PatientID>" + cardNo + "</PatientID><Name>患者" + cardNo + "</Name><Sex>M</Sex><Birthday>1980-05-06</Birthday>", byCard);
 
-            Assert.Equal(byCard, kiosk.GetCardInfo(Hs("CardNo", idenNo, "CardType", "3"), out code, out msg));
-            Assert.Equal(byCard, kiosk.GetCardInfo(Hs("IDCardNO", idenNo, "CardType", "1"), out code, out msg));
+            Assert.Equal(byCard, kiosk.GetCardInfo(Db.Hs("CardNo", idenNo, "CardType", "3"), out code, out msg));
+            Assert.Equal(byCard, kiosk.GetCardInfo(Db.Hs("IDCardNO", idenNo, "CardType", "1"), out code, out msg));
 
-            kiosk.GetCardInfo(Hs("CardNo", markNo, "CardType", "99"), out code, out msg);
+            kiosk.GetCardInfo(Db.Hs("CardNo", markNo, "CardType", "99"), out code, out msg);
             Assert.Equal("-99", code);
         }
 
@@ -212,11 +202,11 @@ namespace HISPre.Tests
             Db.Patient(idenNo, "F", "1", markNo, "Card_No");
             string code, msg;
 
-            kiosk.CheckJKCard(Hs("CardNo", markNo, "CardType", "1"), out code, out msg);
+            kiosk.CheckJKCard(Db.Hs("CardNo", markNo, "CardType", "1"), out code, out msg);
             Assert.Equal("2", code);
-            kiosk.CheckJKCard(Hs("CardNo", idenNo, "CardType", "3"), out code, out msg);
+            kiosk.CheckJKCard(Db.Hs("CardNo", idenNo, "CardType", "3"), out code, out msg);
             Assert.Equal("1", code);
-            kiosk.CheckJKCard(Hs("CardNo", Db.NewId("K"), "CardType", "1"), out code, out msg);
+            kiosk.CheckJKCard(Db.Hs("CardNo", Db.NewId("K"), "CardType", "1"), out code, out msg);
             Assert.Equal("-2", code);
         }
 
@@ -227,11 +217,11 @@ namespace HISPre.Tests
             string markNo = Db.NewId("J");
             string code, msg;
 
-            kiosk.CreateJKCard(Hs("IDCardNO", NewIdenNo(false), "CardNo", markNo, "CardType", "1", "UserId", "U2", "Name", "吴三",
+            kiosk.CreateJKCard(Db.Hs("IDCardNO", NewIdenNo(false), "CardNo", markNo, "CardType", "1", "UserId", "U2", "Name", "吴三",
                 "Sex", "2", "Birthday", "2000-01-01", "Address", "广州", "Tel", "135"), out code, out msg);
             Assert.Equal("2", code);
 
-            string info = kiosk.GetCardInfo(Hs("CardNo", markNo, "CardType", "1"), out code, out msg);
+            string info = kiosk.GetCardInfo(Db.Hs("CardNo", markNo, "CardType", "1"), out code, out msg);
             Assert.Equal("2", code);
             Assert.Contains("<Name>吴三</Name><Sex>F</Sex><Birthday>2000-01-01</Birthday><Address>广州</Address><Tel>135</Tel>", info);
         }

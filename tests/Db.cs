@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Threading;
 using HISPre.DataBaseHelp;
 using Npgsql;
@@ -70,21 +71,26 @@ namespace HISPre.Tests
 
         public static int Exec(string sql, params object[] values)
         {
-            using (NpgsqlConnection connection = new NpgsqlConnection(DataExecHelp.ConnectionString))
-            {
-                connection.Open();
-                using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
-                {
-                    foreach (object value in values)
-                    {
-                        command.Parameters.Add(new NpgsqlParameter { Value = value ?? DBNull.Value });
-                    }
-                    return command.ExecuteNonQuery();
-                }
-            }
+            return Run(sql, values, command => command.ExecuteNonQuery());
         }
 
         public static string Scalar(string sql, params object[] values)
+        {
+            return Run(sql, values, command => Convert.ToString(command.ExecuteScalar()));
+        }
+
+        /// <summary>A caller's Hashtable from key, value pairs.</summary>
+        public static Hashtable Hs(params string[] pairs)
+        {
+            Hashtable hs = new Hashtable();
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                hs[pairs[i]] = pairs[i + 1];
+            }
+            return hs;
+        }
+
+        private static T Run<T>(string sql, object[] values, Func<NpgsqlCommand, T> work)
         {
             using (NpgsqlConnection connection = new NpgsqlConnection(DataExecHelp.ConnectionString))
             {
@@ -95,7 +101,7 @@ namespace HISPre.Tests
                     {
                         command.Parameters.Add(new NpgsqlParameter { Value = value ?? DBNull.Value });
                     }
-                    return Convert.ToString(command.ExecuteScalar());
+                    return work(command);
                 }
             }
         }

@@ -12,16 +12,6 @@ namespace HISPre.Tests
         private readonly Kiosk kiosk = new Kiosk();
         private string code, msg;
 
-        private static Hashtable Hs(params string[] pairs)
-        {
-            Hashtable hs = new Hashtable();
-            for (int i = 0; i < pairs.Length; i += 2)
-            {
-                hs[pairs[i]] = pairs[i + 1];
-            }
-            return hs;
-        }
-
         private static string NewCard()
         {
             string markNo = Db.NewId("RK");
@@ -31,13 +21,13 @@ namespace HISPre.Tests
 
         private string Lock(string markNo, string schemaId, string isFeeReg, string isBuyBL)
         {
-            return kiosk.LockRegist(Hs("CardNo", markNo, "CardType", "1", "Date", DateTime.Today.ToString("yyyy-MM-dd"), "RegID", schemaId,
+            return kiosk.LockRegist(Db.Hs("CardNo", markNo, "CardType", "1", "Date", DateTime.Today.ToString("yyyy-MM-dd"), "RegID", schemaId,
                 "UserId", "U1", "pactCode", "1", "IsFeeReg", isFeeReg, "IsBuyBL", isBuyBL), out code, out msg);
         }
 
         private string Pay(string markNo, string schemaId, string transNum, string isFeeReg)
         {
-            return kiosk.PayRegTrade(Hs("CardNo", markNo, "CardType", "1", "Date", DateTime.Today.ToString("yyyy-MM-dd"), "RegID", schemaId,
+            return kiosk.PayRegTrade(Db.Hs("CardNo", markNo, "CardType", "1", "Date", DateTime.Today.ToString("yyyy-MM-dd"), "RegID", schemaId,
                 "TransNum", transNum, "UserId", "U1", "pactCode", "1", "IsFeeReg", isFeeReg, "IsBuyBL", "0"), out code, out msg);
         }
 
@@ -70,13 +60,13 @@ namespace HISPre.Tests
             Db.Schedule(ordinary, "1", doctorsDept, Db.NewId("DR"), 5, 0);
             Db.Schedule(Db.Level(false, 0, 0), "0", deptsDept, "None", 5, 0);
 
-            string byLevel = kiosk.GetDeptList(Hs("TypeID", ordinary), out code, out msg);
+            string byLevel = kiosk.GetDeptList(Db.Hs("TypeID", ordinary), out code, out msg);
             Assert.Contains("<DepID>" + doctorsDept + "</DepID><DepName>科室" + doctorsDept + "</DepName><HasDoc>1</HasDoc>", byLevel);
             Assert.DoesNotContain(deptsDept, byLevel);
 
             foreach (string wide in new[] { "", Db.Level(false, 1, 0), Db.Level(false, 0, 1) })
             {
-                string all = kiosk.GetDeptList(Hs("TypeID", wide), out code, out msg);
+                string all = kiosk.GetDeptList(Db.Hs("TypeID", wide), out code, out msg);
                 Assert.Contains("<DepID>" + deptsDept + "</DepID>", all);
                 Assert.DoesNotContain(doctorsDept, all);
             }
@@ -88,7 +78,7 @@ namespace HISPre.Tests
             string dept = Db.NewId("DD");
             string doct = Db.NewId("DR");
             Db.Schedule(Db.Level(false, 0, 0), "1", dept, doct, 5, 0);
-            string answer = kiosk.GetDoctList(Hs("DepID", dept), out code, out msg);
+            string answer = kiosk.GetDoctList(Db.Hs("DepID", dept), out code, out msg);
             Assert.Equal("2", code);
             Assert.Equal("<Item><RegisterArea></RegisterArea><DepID>" + dept + "</DepID><DepName>科室" + dept + "</DepName><DoctID>" + doct
                 + "</DoctID><DoctName>医生" + doct + "</DoctName></Item>\r\n", answer);
@@ -101,7 +91,7 @@ namespace HISPre.Tests
             string id = Db.Schedule(Db.Level(false, 0, 0), "0", dept, "None", 8, 0);
             Db.Exec("update fin_opr_schema set reged = 3 where id = $1", id);
 
-            string answer = kiosk.GetArrmntList(Hs("TypeID", Db.Level(false, 1, 0), "DepID", dept), out code, out msg);
+            string answer = kiosk.GetArrmntList(Db.Hs("TypeID", Db.Level(false, 1, 0), "DepID", dept), out code, out msg);
             Assert.Equal("2", code);
             Assert.Contains("<RegID>" + id + "</RegID>", answer);
             Assert.Contains("<OrderCount>3</OrderCount>\r\n    <RestCount>5</RestCount>", answer);
@@ -115,11 +105,11 @@ namespace HISPre.Tests
             string id = Db.Schedule(level, "1", Db.NewId("DF"), Db.NewId("DR"), 5, 0);
 
             Assert.Equal("  <TotalFee>13</TotalFee>\r\n<RegFee>1</RegFee>\r\n<LookFee>12</LookFee>\r\n<RestFee>0</RestFee>\r\n",
-                kiosk.CompRegFee(Hs("pactCode", "1", "TypeID", level, "IsBuyBL", "0", "isFeeReg", "1"), out code, out msg));
+                kiosk.CompRegFee(Db.Hs("pactCode", "1", "TypeID", level, "IsBuyBL", "0", "isFeeReg", "1"), out code, out msg));
             Assert.Equal("1", code);
-            Assert.Contains("<TotalFee>16</TotalFee>", kiosk.CompRegFee(Hs("pactCode", "1", "RegID", id, "IsBuyBL", "1", "isFeeReg", "1"), out code, out msg));
-            Assert.Contains("<TotalFee>0</TotalFee>", kiosk.CompRegFee(Hs("pactCode", "1", "TypeID", level, "IsBuyBL", "1", "isFeeReg", "0"), out code, out msg));
-            kiosk.CompRegFee(Hs("pactCode", "2", "TypeID", level, "isFeeReg", "1"), out code, out msg);
+            Assert.Contains("<TotalFee>16</TotalFee>", kiosk.CompRegFee(Db.Hs("pactCode", "1", "RegID", id, "IsBuyBL", "1", "isFeeReg", "1"), out code, out msg));
+            Assert.Contains("<TotalFee>0</TotalFee>", kiosk.CompRegFee(Db.Hs("pactCode", "1", "TypeID", level, "IsBuyBL", "1", "isFeeReg", "0"), out code, out msg));
+            kiosk.CompRegFee(Db.Hs("pactCode", "2", "TypeID", level, "isFeeReg", "1"), out code, out msg);
             Assert.Equal("-2", code);
         }
 
@@ -167,9 +157,9 @@ namespace HISPre.Tests
             Assert.Equal("1", code);
             Assert.Equal("0/0/1", Counts(special));
 
+            Db.Exec("update fin_opr_schema set reged = reg_lmt where id = $1", ordinary);
             foreach (string id in new[] { ordinary, special })
             {
-                Db.Exec("update fin_opr_schema set reged = reg_lmt where id = $1 and reglevl_code not in (select reglevl_code from fin_opr_reglevel where is_special = '1')", id);
                 Lock(NewCard(), id, "0", "0");
                 Assert.Equal("-99", code);
             }
@@ -206,12 +196,12 @@ namespace HISPre.Tests
             string transNum = TransNum(Lock(markNo, id, "0", "0"));
             Assert.Equal("1/0/0", Counts(id));
 
-            kiosk.CancelLockRegist(Hs("HosTranNO", transNum, "UserId", "U1"), out code, out msg);
+            kiosk.CancelLockRegist(Db.Hs("HosTranNO", transNum, "UserId", "U1"), out code, out msg);
             Assert.Equal("1", code);
             Assert.Equal("0/0/0", Counts(id));
             Assert.Equal("3", Db.Scalar("select state from fin_opr_lockregist where hostranno = $1", transNum));
 
-            kiosk.CancelLockRegist(Hs("HosTranNO", transNum, "UserId", "U1"), out code, out msg);
+            kiosk.CancelLockRegist(Db.Hs("HosTranNO", transNum, "UserId", "U1"), out code, out msg);
             Assert.Equal("0", code);
             Assert.Equal("0/0/0", Counts(id));
 
@@ -221,16 +211,16 @@ namespace HISPre.Tests
                 string handMade = Db.NewId("HT");
                 Db.Exec("insert into fin_opr_lockregist (hostranno, schemaid, applydate, applytype, valid_flag, state) values ($1, $2, now(), $3, '1', '1')",
                     handMade, id, applyType);
-                kiosk.CancelLockRegist(Hs("HosTranNO", handMade, "UserId", "U1"), out code, out msg);
+                kiosk.CancelLockRegist(Db.Hs("HosTranNO", handMade, "UserId", "U1"), out code, out msg);
             }
             Assert.Equal("0/0/0", Counts(id));
 
             string paid = TransNum(Lock(markNo, id, "0", "0"));
             Pay(markNo, id, paid, "0");
-            kiosk.CancelLockRegist(Hs("HosTranNO", paid, "UserId", "U1"), out code, out msg);
+            kiosk.CancelLockRegist(Db.Hs("HosTranNO", paid, "UserId", "U1"), out code, out msg);
             Assert.Equal("-1", code);
             Assert.Equal("1/0/0", Counts(id));
-            kiosk.CancelLockRegist(Hs("HosTranNO", Db.NewId("NONE"), "UserId", "U1"), out code, out msg);
+            kiosk.CancelLockRegist(Db.Hs("HosTranNO", Db.NewId("NONE"), "UserId", "U1"), out code, out msg);
             Assert.Equal("-1", code);
         }
 
@@ -242,7 +232,7 @@ namespace HISPre.Tests
             string fresh = TransNum(Lock(NewCard(), id, "0", "0"));
             Db.Exec("update fin_opr_lockregist set applydate = applydate - interval '20 minutes' where hostranno = $1", old);
 
-            kiosk.CancelLockRegistOverTime(Hs("UserId", "U1"), out code, out msg);
+            kiosk.CancelLockRegistOverTime(Db.Hs("UserId", "U1"), out code, out msg);
             Assert.Equal("1", code);
             Assert.Equal("4", Db.Scalar("select state from fin_opr_lockregist where hostranno = $1", old));
             Assert.Equal("1", Db.Scalar("select state from fin_opr_lockregist where hostranno = $1", fresh));
@@ -260,7 +250,7 @@ namespace HISPre.Tests
             string cardNo = Db.Patient(Db.NewId("ID"), "M", "139", null, null);
             string id = Db.Schedule(Db.Level(false, 0, 0), "1", Db.NewId("DL"), Db.NewId("DR"), 1, 0);
             string tranNo = Db.NewId("TR");
-            Hashtable hs = Hs("TranNo", tranNo, "SchemaId", id, "markno", cardNo, "marktype", "Card_No", "paykind_code", "01",
+            Hashtable hs = Db.Hs("TranNo", tranNo, "SchemaId", id, "markno", cardNo, "marktype", "Card_No", "paykind_code", "01",
                 "paykind_name", "自费", "pact_code", "1", "pact_name", "普通", "UserId", "U1");
             Service service = new Service();
 
