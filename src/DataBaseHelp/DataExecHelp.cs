@@ -30,7 +30,7 @@ namespace HISPre.DataBaseHelp
         public static DataTable GetDataTable(string sql)
         {
             using (NpgsqlConnection connection = Open())
-            using (NpgsqlCommand command = new NpgsqlCommand(OracleSql.ToPostgres(sql), connection))
+            using (NpgsqlCommand command = Command(connection, null, sql))
             using (NpgsqlDataReader reader = command.ExecuteReader())
             {
                 DataTable dataTable = new DataTable();
@@ -62,7 +62,7 @@ namespace HISPre.DataBaseHelp
                     }
                     if (photoSql != null)
                     {
-                        using (NpgsqlCommand command = new NpgsqlCommand(OracleSql.ToPostgres(photoSql).Replace(":a", "@a"), connection, transaction))
+                        using (NpgsqlCommand command = Command(connection, transaction, photoSql.Replace(":a", "@a")))
                         {
                             command.Parameters.AddWithValue("a", photo);
                             command.ExecuteNonQuery();
@@ -88,7 +88,7 @@ namespace HISPre.DataBaseHelp
                 {
                     Execute(connection, transaction, sqlList[1].ToString());
                 }
-                using (NpgsqlCommand command = new NpgsqlCommand(OracleSql.ToPostgres(sqlList[2].ToString()), connection, transaction))
+                using (NpgsqlCommand command = Command(connection, transaction, sqlList[2].ToString()))
                 {
                     return Convert.ToString(command.ExecuteScalar());
                 }
@@ -101,7 +101,7 @@ namespace HISPre.DataBaseHelp
         public static string GetSequnces(string sql)
         {
             using (NpgsqlConnection connection = Open())
-            using (NpgsqlCommand command = new NpgsqlCommand(OracleSql.ToPostgres(sql), connection))
+            using (NpgsqlCommand command = Command(connection, null, sql))
             {
                 return Convert.ToString(command.ExecuteScalar());
             }
@@ -114,9 +114,15 @@ namespace HISPre.DataBaseHelp
             return connection;
         }
 
+        /// <summary>Every statement reaches the database through here, rewritten by OracleSql.</summary>
+        private static NpgsqlCommand Command(NpgsqlConnection connection, NpgsqlTransaction transaction, string sql)
+        {
+            return new NpgsqlCommand(OracleSql.ToPostgres(sql), connection, transaction);
+        }
+
         private static int Execute(NpgsqlConnection connection, NpgsqlTransaction transaction, string sql)
         {
-            using (NpgsqlCommand command = new NpgsqlCommand(OracleSql.ToPostgres(sql), connection, transaction))
+            using (NpgsqlCommand command = Command(connection, transaction, sql))
             {
                 return command.ExecuteNonQuery();
             }
