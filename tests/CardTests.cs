@@ -86,10 +86,14 @@ namespace HISPre.Tests
             Assert.Contains("<CardStatus>9</CardStatus>", service.ReturnMessage);
 
             string platformCard = Db.NewId("OTHER");
-            Db.PlatformCard(platformCard, NewIdenNo(true), "外院患者", "1", "139");
+            string platformIdenNo = NewIdenNo(true);
+            Db.PlatformCard(platformCard, platformIdenNo, "外院患者", "1", "139");
             Assert.Equal("0", service.GetPatInfo(platformCard, "Health_CARD"));
             Assert.Contains("<CardStatus>0</CardStatus>", service.ReturnMessage);
             Assert.Contains("<PatientName>外院患者</PatientName>", service.ReturnMessage);
+            service.GetPatInfo(platformCard, "Health_CARD");
+            Assert.Contains("<PatientName>外院患者</PatientName>", service.ReturnMessage);
+            Assert.Equal("1", Db.Scalar("select count(*) from com_patientinfo where idenno = $1", platformIdenNo));
         }
     
         [Fact]
@@ -171,6 +175,30 @@ namespace HISPre.Tests
             Service service = new Service();
             service.IDCardCheck(Db.Hs("IdenNO", shortWoman, "Sex", "", "PatientName", "x", "Mobile", ""));
             Assert.Contains("<Sex>女</Sex>", service.ReturnMessage);
+        }
+
+        [Fact]
+        public void CreateCardPatInfoForBreakLeavesEachCallerItsOwnCardNumber()
+        {
+            string firstIdenNo = NewIdenNo(true);
+            string firstCardNo = null;
+            using (System.Threading.ManualResetEventSlim created = new System.Threading.ManualResetEventSlim())
+            using (System.Threading.ManualResetEventSlim otherCreated = new System.Threading.ManualResetEventSlim())
+            {
+                System.Threading.Thread first = new System.Threading.Thread(() =>
+                {
+                    Function.CreateCardPatInfoForBreak(Db.Hs("ZJHM", firstIdenNo, "HZXM", "甲", "HZSR", "1950-01-01", "LXDH", "131"), true);
+                    created.Set();
+                    otherCreated.Wait();
+                    firstCardNo = Function.cardNO;
+                });
+                first.Start();
+                created.Wait();
+                Function.CreateCardPatInfoForBreak(Db.Hs("ZJHM", NewIdenNo(false), "HZXM", "乙", "HZSR", "1950-01-01", "LXDH", "131"), true);
+                otherCreated.Set();
+                first.Join();
+            }
+            Assert.Equal(Db.Scalar("select card_no from com_patientinfo where idenno = $1", firstIdenNo), firstCardNo);
         }
 
         [Fact]

@@ -1,5 +1,9 @@
 using System;
 using System.Collections;
+using System.Threading;
+using System.Threading.Tasks;
+using HISPre.DataBaseHelp;
+using Npgsql;
 using HISPre.Bussiness.PelleVoService;
 using Xunit;
 using Kiosk = HISPre.Bussiness.ServiceForRenneRo.PelleVoService;
@@ -96,6 +100,7 @@ namespace HISPre.Tests
             Assert.Contains("<RegID>" + id + "</RegID>", answer);
             Assert.Contains("<OrderCount>3</OrderCount>\r\n    <RestCount>5</RestCount>", answer);
             Assert.Contains("<StartTime>08:00:00</StartTime>\r\n    <EndTime>12:00:00</EndTime>", answer);
+            Assert.Contains("<IsStop>False</IsStop>", answer);
         }
 
         [Fact]
@@ -167,6 +172,32 @@ namespace HISPre.Tests
         }
 
         [Fact]
+        public void LockRegistRefusesTheLastSlotThatAnotherLockTookWhileItRan()
+        {
+            string id = Db.Schedule(Db.Level(false, 0, 0), "1", Db.NewId("DM"), Db.NewId("DR"), 1, 0);
+            string markNo = NewCard();
+            using (NpgsqlConnection other = new NpgsqlConnection(DataExecHelp.ConnectionString))
+            {
+                other.Open();
+                NpgsqlTransaction transaction = other.BeginTransaction();
+                NpgsqlCommand take = new NpgsqlCommand("update fin_opr_schema set reged = reged + 1, order_no = order_no + 1 where id = $1", other, transaction);
+                take.Parameters.Add(new NpgsqlParameter { Value = id });
+                take.ExecuteNonQuery();
+                Task locking = Task.Run(() => Lock(markNo, id, "0", "0"));
+                // the kiosk's lock has read the free slot and now waits for this row
+                for (int i = 0; i < 500 && Db.Scalar("select count(*) from pg_stat_activity where wait_event_type = 'Lock' and query like '%' || $1 || '%'", id) == "0"; i++)
+                {
+                    Thread.Sleep(20);
+                }
+                transaction.Commit();
+                locking.Wait();
+            }
+            Assert.Equal("-99", code);
+            Assert.Equal("1/0/0", Counts(id));
+            Assert.Equal("0", Db.Scalar("select count(*) from fin_opr_lockregist where schemaid = $1", id));
+        }
+
+        [Fact]
         public void TheLockSeeNumberAddsPendingPhoneBookingsOnlyWhenParameter400026IsEmptyOrZero()
         {
             string id = Db.Schedule(Db.Level(false, 0, 0), "1", Db.NewId("DI"), Db.NewId("DR"), 20, 0);
@@ -228,7 +259,8 @@ namespace HISPre.Tests
         public void CancelLockRegistOverTimeReleasesOldLocksAndSparesAFreshOne()
         {
             string id = Db.Schedule(Db.Level(false, 0, 0), "1", Db.NewId("DK"), Db.NewId("DR"), 5, 0);
-            string old = TransNum(Lock(NewCard(), id, "0", "0"));
+            string oldCard = NewCard();
+            string old = TransNum(Lock(oldCard, id, "0", "0"));
             string fresh = TransNum(Lock(NewCard(), id, "0", "0"));
             Db.Exec("update fin_opr_lockregist set applydate = applydate - interval '20 minutes' where hostranno = $1", old);
 
@@ -237,6 +269,11 @@ namespace HISPre.Tests
             Assert.Equal("4", Db.Scalar("select state from fin_opr_lockregist where hostranno = $1", old));
             Assert.Equal("1", Db.Scalar("select state from fin_opr_lockregist where hostranno = $1", fresh));
             Assert.Equal("1/0/0", Counts(id));
+
+            Pay(oldCard, id, old, "0");
+            Assert.Equal("-99", code);
+            Assert.Equal("4", Db.Scalar("select state from fin_opr_lockregist where hostranno = $1", old));
+            Assert.Equal("0", Db.Scalar("select count(*) from fin_opr_register where schema_no = $1", id));
         }
 
         private class HeldService : Service

@@ -40,7 +40,7 @@ namespace HISPre.DataBaseHelp
         }
 
         /// <summary>
-        /// 在一个事务中执行多条语句：提交返回true，任一失败回滚并返回false。
+        /// 在一个事务中执行多条语句：提交返回true，任一失败或未影响任何行时回滚并返回false。
         /// </summary>
         public static bool ExecArrayList(ArrayList sqlList)
         {
@@ -58,7 +58,10 @@ namespace HISPre.DataBaseHelp
                 {
                     foreach (object sql in sqlList)
                     {
-                        Execute(connection, transaction, sql.ToString());
+                        if (Execute(connection, transaction, sql.ToString()) == 0)
+                        {
+                            throw new DataException("no row changed: " + sql);
+                        }
                     }
                     if (photoSql != null)
                     {

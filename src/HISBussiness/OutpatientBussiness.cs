@@ -1218,7 +1218,7 @@ where card_no='{0}' and IDENTYPE='{1}'", accountCard.Patient.PID.CardNO, account
                 }
                 // Only spe_reged is raised for a special slot. LockRegist records applytype "3"
                 // for it, which is the value UnLockRegist maps back to spe_reged.
-                schemaFormat = this.IncreaseFormat(regSchema.Templet.ID, false, false, false, true);
+                schemaFormat = this.IncreaseFormat(regSchema.Templet.ID, false, false, false, true, regSchema.SeeNO);
             }
             else
             {
@@ -1230,7 +1230,7 @@ where card_no='{0}' and IDENTYPE='{1}'", accountCard.Patient.PID.CardNO, account
                 }
                 // Only reged is raised here, matching applytype "1", which UnLockRegist maps back
                 // to reged.
-                schemaFormat = this.IncreaseFormat(regSchema.Templet.ID, true, false, false, false);
+                schemaFormat = this.IncreaseFormat(regSchema.Templet.ID, true, false, false, false, regSchema.SeeNO);
             }
 
             // The see number for the lock comes from the schedule row just reloaded by GetSchema.
@@ -1280,8 +1280,9 @@ values
 
             #endregion
 
-            // The schedule counter update and the lock row go out as one batch. If the batch
-            // fails, the method returns -1 before any fee lookup.
+            // The schedule counter update and the lock row go out as one batch. The update only
+            // applies while order_no is still the value read above, so when another lock took a
+            // slot in between, the batch fails and the method returns -1 before any fee lookup.
             ArrayList sqlList = new ArrayList();
             sqlList.Add(schemaFormat);
             sqlList.Add(strSql);
@@ -1294,8 +1295,14 @@ values
             }
 
             // Fills the register's fee fields from the pact and level only after the lock is
-            // written. isFeeReg false zeroes all four fees.
+            // written. isFeeReg false zeroes all four fees. Without a fee row the lock is released
+            // and the method returns -1.
             isSucess = this.QueryRegFee(isFeeReg, isBuyBL, ref register);
+            if (isSucess == false)
+            {
+                this.UnLockRegist(hosTranNo, userID);
+                return -1;
+            }
 
             return 1;
         }
@@ -1702,11 +1709,13 @@ VALUES
 
             #region 解锁
             // The lock is marked confirmed (state "2") in the same batch as the registration. A
-            // lock only becomes confirmed if every insert above succeeds.
+            // lock only becomes confirmed if every insert above succeeds, and only while it is
+            // still locked (state "1"): a cancelled or expired lock fails the whole batch.
             string strlock = FormatSql(
 @"update fin_opr_lockregist a
    set a.state = '{0}', a.suredate = sysdate
- where a.hostranno = '{1}'", "2", strHosTranNo);
+ where a.hostranno = '{1}'
+   and a.state = '1'", "2", strHosTranNo);
 
             arrInsert.Add(strlock);
             #endregion
@@ -1799,7 +1808,8 @@ VALUES
             string strSql1 = FormatSql(
 @"update fin_opr_lockregist a
    set a.state = '3', a.canceldate = sysdate
- where a.hostranno = '{0}'", strHosTranNo);
+ where a.hostranno = '{0}'
+   and a.state = '1'", strHosTranNo);
 
             // Only one of the three amounts is 1 and the others are 0, so a single counter drops
             // by one. order_no is never lowered, so a released slot does not give its see number
@@ -1923,7 +1933,8 @@ VALUES
                 string strSql1 = FormatSql(
 @"update fin_opr_lockregist a
    set a.state = '4', a.recoverdate = sysdate
- where a.hostranno = '{0}'", hosTranNo);
+ where a.hostranno = '{0}'
+   and a.state = '1'", hosTranNo);
 
                 string strFormat =
     @"update fin_opr_schema
@@ -2073,8 +2084,9 @@ VALUES
         /// <param name="IsTeling">是否表明来电正在挂号</param>
         /// <param name="IsTeled">是否医院来电挂号完成</param>
         /// <param name="IsSped">是否特诊挂号完成</param>
+        /// <param name="seeNO">读取排班时的order_no，已变则不更新</param>
         /// <returns>增加挂号数量的SQL语句</returns>
-        private string IncreaseFormat(string schemaID, bool IsReged, bool IsTeling, bool IsTeled, bool IsSped)
+        private string IncreaseFormat(string schemaID, bool IsReged, bool IsTeling, bool IsTeled, bool IsSped, int seeNO)
         {
             string strValue = "";
 
@@ -2094,7 +2106,7 @@ VALUES
             #region SQL
             // Parameter order is reged, tel_reged, tel_reging, spe_reged, order_no. telInc goes to
             // tel_reged and telIngInc to tel_reging. nvl lets a null order_no start from 0, so the
-            // first slot becomes 1.
+            // first slot becomes 1. The row is updated only while order_no is still seeNO.
             string strSql = 
 @"UPDATE fin_opr_schema --医师出诊表
    SET reged      = reged + '{0}', --挂号已挂
@@ -2102,7 +2114,8 @@ VALUES
        tel_reging = tel_reging + '{2}', --来电已预约
        spe_reged  = spe_reged + '{3}', --特诊已挂       
        order_no   = nvl(order_no, 0) + {4}
- WHERE id = '{5}'";
+ WHERE id = '{5}'
+   AND nvl(order_no, 0) = {6}";
 
             strValue = FormatSql(strSql,
                 regInc,
@@ -2110,7 +2123,8 @@ VALUES
                 telIngInc,
                 specialInc,
                 seeNumInc,
-                schemaID);
+                schemaID,
+                seeNO);
             #endregion
             return strValue;
         }

@@ -923,6 +923,10 @@ values
                 cardInfo.Patient.Pact.PayKind.Name = pactKind_Name;
                 cardInfo.Patient.Pact.ID = pact_Code;
                 cardInfo.Patient.Pact.Name = pact_Name;
+                // The local card carries the platform card as its mark, so a later lookup of that
+                // mark finds it here.
+                cardInfo.MarkNO = healthCard.CardNumber;
+                cardInfo.MarkType.ID = "Health_CARD";
 
                 // An empty card number lets the card be generated. The generated number is read
                 // back from cardInfo afterwards.
@@ -1061,11 +1065,13 @@ values
 
         /// <summary>
         /// These statics are written by CreateCardPatInfoForBreak and act as its extra outputs.
-        /// They are shared by all callers of the class, so each call overwrites what the previous
-        /// one left.
+        /// Each thread has its own, so a caller reads what its own last call left.
         /// </summary>
+        [ThreadStatic]
         public static string pact_Code = "";
+        [ThreadStatic]
         public static string pact_Name = "";
+        [ThreadStatic]
         public static string cardNO = "";
         /// <summary>
         /// Appends one timestamped line per call to a fixed file on drive D. Every exception,

@@ -231,6 +231,11 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                 }
 
                 bool intRes = HISBussiness.OutpatientBussiness.CreateCardPatInfo(ref patient, null, UserId);
+                if (!intRes)
+                {
+                    ErrMsg = "患者开卡失败！";
+                    return "";
+                }
 
                 ResCode = "2";
                 ErrMsg = "";
@@ -454,7 +459,7 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                                                 item.RegedQTY,//OrderCount
                                                 item.Templet.RegQuota - item.RegedQTY,//RestCount
                                                 0,//Fee
-                                                item.Templet.IsValid,//IsStop
+                                                !item.Templet.IsValid,//IsStop
                                                 "",//CutOffDate
                                                 "1",//RowValid
                                                 " "//DepLocation 
@@ -740,7 +745,7 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                 bool IsFeeReg = Neusoft.FrameWork.Function.NConvert.ToBoolean(Functions.GetParamValue(hsParam, "IsFeeReg"));//是否预约诊断费  
                 bool IsBuyBL = Neusoft.FrameWork.Function.NConvert.ToBoolean(Functions.GetParamValue(hsParam, "IsBuyBL"));//是否IsBuyBL
 
-                if (string.IsNullOrEmpty(cardNo) || string.IsNullOrEmpty(Date) || string.IsNullOrEmpty(RegID) || string.IsNullOrEmpty(TransNum))
+                if (string.IsNullOrEmpty(cardNo) || string.IsNullOrEmpty(cardType) || string.IsNullOrEmpty(Date) || string.IsNullOrEmpty(RegID) || string.IsNullOrEmpty(TransNum))
                 {
                     ResCode = "-99";
                     ErrMsg = "参数不正确！";
