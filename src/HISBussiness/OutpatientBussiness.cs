@@ -445,20 +445,20 @@ SELECT card_no,
         {
             string strSql = string.Empty;
 
-            bool isDefOrFaclevl = false;
+            bool isDefaultOrEmergency = false;
 
             // An empty level, "ALL", or a default or emergency level all list only department
             // schedules (schema_type '0') without filtering by level.
             if (string.IsNullOrEmpty(regLevel) || regLevel == "ALL")
             {
-                isDefOrFaclevl = true;
+                isDefaultOrEmergency = true;
             }
             else
             {
-                isDefOrFaclevl = this.IsDefaultOrEmergencyLevel(regLevel);
+                isDefaultOrEmergency = this.IsDefaultOrEmergencyLevel(regLevel);
             }
 
-            if (isDefOrFaclevl)
+            if (isDefaultOrEmergency)
             {
                 // Type "0" covers today only: from today 00:00 up to tomorrow 00:00. Any other
                 // value covers days 1 to 7 ahead. For example, if today is the 10th, that is the
@@ -608,18 +608,18 @@ SELECT card_no,
             }
 
             List<Employee> employees = new List<Employee>();
-            Employee drDept = null;
+            Employee employee = null;
 
             foreach (DataRow dr in dataTableTemp.Rows)
             {
-                drDept = new Employee();
+                employee = new Employee();
 
-                drDept.ID = dr["doct_code"].ToString().Trim();
-                drDept.Name = dr["doct_name"].ToString().Trim();
-                drDept.Dept.ID = dr["dept_code"].ToString().Trim();
-                drDept.Dept.Name = dr["dept_name"].ToString().Trim();
+                employee.ID = dr["doct_code"].ToString().Trim();
+                employee.Name = dr["doct_name"].ToString().Trim();
+                employee.Dept.ID = dr["dept_code"].ToString().Trim();
+                employee.Dept.Name = dr["dept_name"].ToString().Trim();
 
-                employees.Add(drDept);
+                employees.Add(employee);
             }
 
             return employees;
@@ -630,18 +630,18 @@ SELECT card_no,
         /// <param name="regLevel">挂号级别代码</param>
         /// <param name="deptID">科室代码</param>
         /// <param name="doctID">医生代码</param>
-        /// <param name="noodCode">午别代码</param>
+        /// <param name="noonCode">午别代码</param>
         /// <param name="schemaType">
         /// 排班类型，0科室/1医生   
         ///      结合挂号业务,该属性表明是医生号还是科室号，科室号组装门诊挂号单时应空缺
         /// </param>
         /// <returns>医生排班或者科室排班列表</returns>
-        public List<Schema> GetArrmntList(string regLevel, string deptID, string doctID, string noodCode, string schemaType)
+        public List<Schema> GetArrmntList(string regLevel, string deptID, string doctID, string noonCode, string schemaType)
         {
             string strSql = string.Empty;
 
             // An empty, default or emergency level is widened to 'ALL', so any level's schedule
-            // for today matches. deptID, doctID and noodCode accept 'ALL' the same way.
+            // for today matches. deptID, doctID and noonCode accept 'ALL' the same way.
             if (string.IsNullOrEmpty(regLevel))
             {
                 regLevel = "ALL";
@@ -695,7 +695,7 @@ SELECT card_no,
        to_date(to_char((sysdate + {4}), 'yyyy-MM-dd'), 'yyyy-MM-dd')
    and SEE_DATE <
        to_date(to_char((sysdate + {5}), 'yyyy-MM-dd'), 'yyyy-MM-dd')",
-                deptID, doctID, regLevel, noodCode,
+                deptID, doctID, regLevel, noonCode,
                 "0", "1",
                 schemaType);
             #endregion
@@ -749,10 +749,10 @@ SELECT card_no,
                 return null;
             }
             RegLvlFee regLvlFee = new RegLvlFee();
-            decimal regFee = new decimal(0);
-            decimal chkFee = new decimal(0);
-            decimal ownDigFee = new decimal(0);
-            decimal othFee = new decimal(0);
+            decimal regFee = 0m;
+            decimal chkFee = 0m;
+            decimal ownDigFee = 0m;
+            decimal othFee = 0m;
 
             // A value that fails to parse leaves that fee at 0 instead of failing the lookup.
             decimal.TryParse(dataTableTemp.Rows[0]["REG_FEE"].ToString(), out regFee);
@@ -1030,7 +1030,7 @@ VALUES
             }
 
             //插入卡
-            string strH = "insert into fin_opb_accountcard a\r\n"
+            string strInsertAccountCard = "insert into fin_opb_accountcard a\r\n"
                          + "  (card_no, --病历卡号 \r\n"
                          + "   markno, --身份标识卡号           \r\n"
                          + "   type, --身份标识卡类别 1磁卡 2ic卡 3保障卡\r\n"
@@ -1050,7 +1050,7 @@ VALUES
                          + "   '{6}')";
             // Every issued card is inserted with state "1" and reflag "0", whether the patient is
             // new or existing.
-            strAccountCard = FormatSql(strH,
+            strAccountCard = FormatSql(strInsertAccountCard,
                 accountCard.Patient.PID.CardNO, //病历卡号
                 accountCard.MarkNO, //身份表示卡号
                 accountCard.MarkType.ID, //身份标识卡类别
@@ -1065,7 +1065,7 @@ VALUES
             #region 卡使用、变动记录表
             //创建病历时，将发卡的医疗卡插入卡使用、变动记录表中 
 
-            string strI = "insert into fin_opb_accountcard_record --卡使用、变动记录表\r\n"
+            string strInsertAccountCardRecord = "insert into fin_opb_accountcard_record --卡使用、变动记录表\r\n"
                         + "  (sequence_no, --交易流水号\r\n"
                         + "   markno, --身份标识卡号\r\n"
                         + "   type, --身份标识卡类别 1磁卡 2ic卡 3保障卡\r\n"
@@ -1086,7 +1086,7 @@ VALUES
 
             // Card cost is always 0, and the record shares the mark number and type written to
             // fin_opb_accountcard.
-            strAccountCardRecord = FormatSql(strI,
+            strAccountCardRecord = FormatSql(strInsertAccountCardRecord,
                 accountCard.MarkNO, //身份标识卡号
                 accountCard.MarkType.ID, //身份标识卡类别
                 accountCard.Patient.PID.CardNO, //病历卡号
@@ -1100,11 +1100,10 @@ VALUES
             #region 修改证件信息表
             // The photo is bound through :a to the ID row of this card and ID type. That row
             // either already exists or is inserted by this same batch.
-            string strd = FormatSql(
+            strsqlPhoto = FormatSql(
 @"update com_patientideninfo
 set photo=:a
 where card_no='{0}' and IDENTYPE='{1}'", accountCard.Patient.PID.CardNO, accountCard.Patient.IDCardType.ID);
-            strsqlPhoto = strd;
             #endregion
 
             #endregion
@@ -1130,8 +1129,7 @@ where card_no='{0}' and IDENTYPE='{1}'", accountCard.Patient.PID.CardNO, account
         {
             try
             {
-                string strSql = string.Format
-                    (@"select seq_opb_autocardno.nextval from dual");
+                string strSql = @"select seq_opb_autocardno.nextval from dual";
                 DataTable dataTableTemp = DataExecHelp.GetDataTable(strSql);
                 // Pads the sequence value to 10 digits, so 12345 becomes "0000012345". Longer
                 // values are kept as they are.
@@ -1240,7 +1238,7 @@ where card_no='{0}' and IDENTYPE='{1}'", accountCard.Patient.PID.CardNO, account
             // 12 gives 13.
             if (string.IsNullOrEmpty(strSelectdParam) || strSelectdParam == "-1" || strSelectdParam == "0")
             {
-                register.DoctorInfo.SeeNO = Convert.ToInt32((decimal)regSchema.SeeNO + regSchema.TelingQTY - regSchema.TeledQTY);
+                register.DoctorInfo.SeeNO = Convert.ToInt32(regSchema.SeeNO + regSchema.TelingQTY - regSchema.TeledQTY);
             }
             else
             {
@@ -1381,7 +1379,7 @@ values
 
             #region 获取当前序号（需要提升seesequence表的current_value）
 
-            string strsee = "update fin_opr_seesequence --挂号看诊序号表\r\n" +
+            string strUpdateSeeSeq = "update fin_opr_seesequence --挂号看诊序号表\r\n" +
                             "   set current_value = current_value + 1 --当前序号\r\n" +
                             " where see_date = to_date('{0}', 'yyyy-mm-dd hh24:mi:ss')\r\n" +
                             "   and see_type = '{1}'\r\n" +
@@ -1389,9 +1387,9 @@ values
                             "   and noon_code = '{3}'";
             // The update, insert and select below are built from the same four values, so all
             // three address the same counter row.
-            string strIncreaseSql = FormatSql(strsee, See_date, doct_dept_flag, doct_dept_code, noon_code);
+            string strIncreaseSql = FormatSql(strUpdateSeeSeq, See_date, doct_dept_flag, doct_dept_code, noon_code);
 
-            string stri = "insert into fin_opr_seesequence --挂号看诊序号表\r\n" +
+            string strInsertSeeSeq = "insert into fin_opr_seesequence --挂号看诊序号表\r\n" +
                           "  (see_date, --看诊日期\r\n" +
                           "   see_type, --看诊类型 1医生，2科室\r\n" +
                           "   see_subject, --看诊科目，包括医生、科室\r\n" +
@@ -1407,7 +1405,7 @@ values
                           "   '{3}')";
             // A new counter row starts at 1 and stores a single space as the level. The counter is
             // therefore shared by every level with the same date, noon and subject.
-            string strg = FormatSql(stri, See_date, doct_dept_flag, doct_dept_code, noon_code);
+            string strInsertSql = FormatSql(strInsertSeeSeq, See_date, doct_dept_flag, doct_dept_code, noon_code);
 
             string strCurrentSql = FormatSql(
                 @"select current_value --当前序号
@@ -1421,7 +1419,7 @@ values
             // read back the value just written.
             ArrayList alCurrentSeeSeq = new ArrayList();
             alCurrentSeeSeq.Add(strIncreaseSql);
-            alCurrentSeeSeq.Add(strg);
+            alCurrentSeeSeq.Add(strInsertSql);
             alCurrentSeeSeq.Add(strCurrentSql);
 
             //如果Update数量为0执行insert
@@ -1436,7 +1434,7 @@ values
 
             // The register row always stores see_date as null and oper_date as sysdate.
             // Registration date, begin and end come from the schedule on DoctorInfo.
-            string strP = @"INSERT INTO fin_opr_register --挂号主表
+            string strInsertReg = @"INSERT INTO fin_opr_register --挂号主表
   (clinic_code, --门诊号/发票号
    card_no, --就诊卡号
    reg_date, --挂号日期
@@ -1561,7 +1559,7 @@ VALUES
             // argument at that position. Removing one of the 56 arguments would throw
             // FormatException or shift every later column.
             string strFormat = FormatSql(
-                strP,
+                strInsertReg,
                 register.ID, //门诊号
                 register.PID.CardNO, //病历号
                 register.DoctorInfo.SeeDate.ToString(), //挂号日期
@@ -1625,7 +1623,6 @@ VALUES
             #region 卡信息
             if (cardFeeRecord.Count > 0)
             {
-                string strTemp = "";
                 foreach (AccountCardFee cf in cardFeeRecord)
                 {
 
@@ -1701,8 +1698,7 @@ VALUES
                                     cf.Own_cost,//个人支付
                                     cf.Pub_cost,//公费支付
                                     cf.Pay_cost);//自付
-                    strTemp = strFormat;
-                    arrInsert.Add(strTemp);
+                    arrInsert.Add(strFormat);
                 }
             }
             #endregion
@@ -1762,27 +1758,27 @@ VALUES
 
             // Lock states used in this file: "1" locked, "2" confirmed by OpReg, "3" cancelled
             // here, "4" released by UnLockRegistOverTime.
-            string hosTranNo = dataTableTemp.Rows[0]["state"].ToString().Trim();
+            string state = dataTableTemp.Rows[0]["state"].ToString().Trim();
 
             // A confirmed lock belongs to a saved registration, so it is reported the same way as
             // a missing serial (-1) and the counters are left alone.
-            if (hosTranNo == "2")
+            if (state == "2")
             {
                 return -1;
             }
 
             // An already cancelled or expired lock returns 0 without touching the schedule again,
             // so calling this twice does not give back two slots.
-            if (hosTranNo == "3" || hosTranNo == "4")
+            if (state == "3" || state == "4")
             {
                 return 0;
             }
 
             string applyType = dataTableTemp.Rows[0]["applytype"].ToString().Trim();
 
-            decimal regInc = new decimal(0);
-            decimal telInc = new decimal(0);
-            decimal specialModeInc = new decimal(0);
+            decimal regInc = 0m;
+            decimal telInc = 0m;
+            decimal specialModeInc = 0m;
 
             // Picks which schedule counter to give back. "1" is reged, "2" is tel_reging and "3"
             // is spe_reged. Any other value is treated as "1". LockRegist in this file writes only
@@ -1852,8 +1848,7 @@ VALUES
         {
             // Only rows still valid and locked are read. sysdate is selected from the database so
             // the timeout is measured on the database clock, not this machine's.
-            string strSql = string.Format(
-@"select hostranno,
+            string strSql = @"select hostranno,
        schemaid,
        applydate,
        applytype,
@@ -1869,7 +1864,7 @@ VALUES
        sysdate
   from fin_opr_lockregist a
  where a.valid_flag = '1'
-   and a.state = '1'");
+   and a.state = '1'";
 
             DataTable dataTableTemp = DataExecHelp.GetDataTable(strSql);
             if (dataTableTemp == null || dataTableTemp.Rows.Count <= 0)
@@ -1883,9 +1878,9 @@ VALUES
 
             foreach (DataRow dr in dataTableTemp.Rows)
             {
-                hosTranNo = dr["state"].ToString().Trim();
+                string state = dr["state"].ToString().Trim();
 
-                if (hosTranNo != "1")
+                if (state != "1")
                 {
                     continue;
                 }
@@ -1905,9 +1900,9 @@ VALUES
                 // back the counter their lock took.
                 string applyType = dr["applytype"].ToString().Trim();
 
-                decimal regInc = new decimal(0);
-                decimal telInc = new decimal(0);
-                decimal specialModeInc = new decimal(0);
+                decimal regInc = 0m;
+                decimal telInc = 0m;
+                decimal specialModeInc = 0m;
 
                 switch (applyType)
                 {
@@ -2144,10 +2139,10 @@ VALUES
             // BuildRegFee then produces no fee rows.
             if (!isFee)
             {
-                register.RegLvlFee.RegFee = new decimal(0);
-                register.RegLvlFee.ChkFee = new decimal(0);
-                register.RegLvlFee.OwnDigFee = new decimal(0);
-                register.RegLvlFee.OthFee = new decimal(0);
+                register.RegLvlFee.RegFee = 0m;
+                register.RegLvlFee.ChkFee = 0m;
+                register.RegLvlFee.OwnDigFee = 0m;
+                register.RegLvlFee.OthFee = 0m;
                 return true;
             }
             RegLvlFee regFee = this.GetRegLvFee(register.Pact.ID, register.DoctorInfo.Templet.RegLevel.ID);
@@ -2171,7 +2166,7 @@ VALUES
             }
             else
             {
-                register.RegLvlFee.OthFee = new decimal(0);//附加费 
+                register.RegLvlFee.OthFee = 0m;//附加费 
             }
 
             return true;
@@ -2243,7 +2238,7 @@ VALUES
             {
                 // Exceptions are rethrown as a new Exception whose message is the full text of the
                 // original, so callers see a plain Exception type.
-                string strSql = string.Format(@"select seq_fin_clinicno.nextval from dual");
+                string strSql = @"select seq_fin_clinicno.nextval from dual";
                 DataTable dataTableTemp = DataExecHelp.GetDataTable(strSql);
                 return dataTableTemp.Rows[0][0].ToString();
             }
@@ -2260,8 +2255,7 @@ VALUES
         {
             try
             {
-                string strSql = string.Format(
-                    @"select seq_fin_regbalance.nextval from dual");
+                string strSql = @"select seq_fin_regbalance.nextval from dual";
                 DataTable dataTableTemp = DataExecHelp.GetDataTable(strSql);
                 return dataTableTemp.Rows[0][0].ToString();
             }
