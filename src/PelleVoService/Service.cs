@@ -12,7 +12,7 @@ namespace HISPre.Bussiness.PelleVoService
         /// </summary>
         /// <param name="hs"></param>
         /// <returns></returns>
-        public string IDCardCheck(System.Collections.Hashtable hs)
+        public string IDCardCheck(Hashtable hs)
         {
             try
             {
@@ -29,7 +29,7 @@ namespace HISPre.Bussiness.PelleVoService
                     IDenNo = hs["IdenNO"].ToString();
                     Sex = hs["Sex"].ToString();
                     patientName = hs["PatientName"].ToString();
-                    System.Collections.Hashtable patInfoHS = Function.GetPatientInfoByIdenNO(IDenNo, Sex, patientName, true);
+                    Hashtable patInfoHS = Function.GetPatientInfoByIdenNO(IDenNo, Sex, patientName, true);
                     if (patInfoHS == null)//系统中无法查询到患者信息
                     {
                         string strPactCode = "";
@@ -65,17 +65,17 @@ namespace HISPre.Bussiness.PelleVoService
  where p.card_no = '{0}'", patInfoHS["card_no"].ToString().Replace("'", "''"),
                                 hs["IdenNO"].ToString().Replace("'", "''"),
                                 hs["Mobile"].ToString().Replace("'", "''"));
-                                System.Collections.ArrayList coll = new System.Collections.ArrayList();
+                                ArrayList coll = new ArrayList();
                                 coll.Add(reSt);
 
-                                bool rev = DataBaseHelp.DataExecHelp.ExecArrayList(coll);
+                                DataBaseHelp.DataExecHelp.ExecArrayList(coll);
                             }
                             catch (Exception)
                             {
 
                             }
                         }
-                        System.Collections.Hashtable cardHashtable = Function.GetCardInfoByCardNO(patInfoHS["card_no"].ToString(), "Health_CARD");
+                        Hashtable cardHashtable = Function.GetCardInfoByCardNO(patInfoHS["card_no"].ToString(), "Health_CARD");
 
                         string markno_health = "";
                         string type = "";
@@ -102,7 +102,7 @@ namespace HISPre.Bussiness.PelleVoService
                 }
                 catch (Exception e)
                 {
-                    if (e.Message.ToString().IndexOf("无记录") > -1)
+                    if (e.Message.IndexOf("无记录") > -1)
                     {
                         string strPactCode = "";
                         string strPactName = "";
@@ -158,9 +158,8 @@ namespace HISPre.Bussiness.PelleVoService
                                         <PactID>{11}</PactID>
                                         <PactName>{12}</PactName>
                                     </PatInfo>";
-                System.Collections.Hashtable cardHashtable = new System.Collections.Hashtable();
                 //根据诊疗卡号获取诊疗卡信息
-                cardHashtable = Function.GetCardInfoByMarkNO(markNO, markType, true);
+                Hashtable cardHashtable = Function.GetCardInfoByMarkNO(markNO, markType, true);
 
                 if (cardHashtable == null || cardHashtable.Count <= 0)//如果诊疗卡不存在返回未知卡
                 {
@@ -183,7 +182,7 @@ namespace HISPre.Bussiness.PelleVoService
 
                 if (cardHashtable["state"].ToString() == "1")//诊疗卡有效查询患者信息
                 {
-                    System.Collections.Hashtable patInfoHS = Function.GetPatientInfoByCardNO(cardHashtable["card_no"].ToString());
+                    Hashtable patInfoHS = Function.GetPatientInfoByCardNO(cardHashtable["card_no"].ToString());
                     if (patInfoHS != null && patInfoHS.Count > 0)
                     {
                         ReturnMessage = string.Format(strResult, "0",//0有效 1无效 2作废 3挂失 4补卡
@@ -219,7 +218,7 @@ namespace HISPre.Bussiness.PelleVoService
         /// 发卡
         /// </summary>
         /// <returns></returns>
-        public string CreateCardPatInfo(System.Collections.Hashtable hs)
+        public string CreateCardPatInfo(Hashtable hs)
         {
             string strMessage = "<ResultData><ResultMark>{0}</ResultMark><ResultMessage>{1}</ResultMessage></ResultData>";
 
@@ -227,16 +226,15 @@ namespace HISPre.Bussiness.PelleVoService
             hs.Add("update", "false");
             try
             {
-                System.Collections.Hashtable patInfoHS = null;
                 //根据身份证查询是否已建档
-                patInfoHS = Function.GetPatientInfoByIdenNO(hs["IdenNO"].ToString(), hs["Sex"].ToString(), hs["PatientName"].ToString(), true);
+                Hashtable patInfoHS = Function.GetPatientInfoByIdenNO(hs["IdenNO"].ToString(), hs["Sex"].ToString(), hs["PatientName"].ToString(), true);
                 if (patInfoHS != null && patInfoHS.Count > 0)
                 {
                     hs.Add("card_no", patInfoHS["card_no"].ToString());
                     ReturnMessage = string.Format(strMessage, "1", "该身份证已有基本信息。");
                     hs.Remove("update");
                     hs.Add("update","true");
-                    System.Collections.Hashtable cardhs = Function.GetCardInfoByCardNO(hs["card_no"].ToString(), hs["marktype"].ToString());
+                    Hashtable cardhs = Function.GetCardInfoByCardNO(hs["card_no"].ToString(), hs["marktype"].ToString());
                     if (cardhs != null && cardhs.Count > 0)
                     {
 
@@ -248,7 +246,7 @@ namespace HISPre.Bussiness.PelleVoService
                     }
                 }
 
-                System.Collections.Hashtable cardHashtable = Function.GetCardInfoByMarkNO(hs["markno"].ToString(), hs["marktype"].ToString(), true);
+                Hashtable cardHashtable = Function.GetCardInfoByMarkNO(hs["markno"].ToString(), hs["marktype"].ToString(), true);
                 if (cardHashtable != null && cardHashtable.Count > 0)
                 {
                     ReturnMessage = string.Format(strMessage, "1", "该诊疗卡已使用。");
@@ -278,7 +276,7 @@ namespace HISPre.Bussiness.PelleVoService
         /// 挂号
         /// </summary>
         /// <returns></returns>
-        public string OpReg(System.Collections.Hashtable hs)
+        public string OpReg(Hashtable hs)
         {
             string TranNo = hs["TranNo"].ToString();
             try
@@ -323,8 +321,7 @@ namespace HISPre.Bussiness.PelleVoService
                 {
                     if (Function.CheckRegCheckTran(TranNo, out clinicCode))
                     {
-                        Hashtable regInfo = new Hashtable();
-                        regInfo = Function.GetRegInfo(clinicCode);
+                        Hashtable regInfo = Function.GetRegInfo(clinicCode);
                         decimal totalCost = 0;
                         decimal m = 0;
 
@@ -419,8 +416,7 @@ namespace HISPre.Bussiness.PelleVoService
                     DateTime regTime = Convert.ToDateTime(GetServiceTimeInner());
                     if (Function.OpReg(hs, ref clinicCode, ref stError, regTime, cardHashtable, infoHashtable))
                     {
-                        Hashtable regInfo = new Hashtable();
-                        regInfo = Function.GetRegInfo(clinicCode);
+                        Hashtable regInfo = Function.GetRegInfo(clinicCode);
                         decimal totalCost = 0;
                         decimal m = 0;
 

@@ -24,12 +24,7 @@ namespace HISPre.Bussiness.ServiceForRenneRo
         /// <returns>Bool 是否是身份证验证</returns>
         public static bool CheckIsIDCard(string markTypeID)
         {
-            bool d = false;
-            if (markTypeID == "ID_CARD")
-            {
-                d = true;
-            }
-            return d;
+            return markTypeID == "ID_CARD";
         }
     }
 }

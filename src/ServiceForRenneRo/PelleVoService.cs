@@ -7,8 +7,8 @@ namespace HISPre.Bussiness.ServiceForRenneRo
 {
     public class PelleVoService : CommonServices
     {
-        private HISPre.Bussiness.HISBussiness.OutpatientBussiness outPatientManage = new HISPre.Bussiness.HISBussiness.OutpatientBussiness();
-        private HISPre.Bussiness.HISBussiness.Manage manage = new HISPre.Bussiness.HISBussiness.Manage();
+        private OutpatientBussiness outPatientManage = new OutpatientBussiness();
+        private Manage manage = new Manage();
 
         /// <summary>
         /// 凭卡号查询病人基本信息
@@ -25,9 +25,9 @@ namespace HISPre.Bussiness.ServiceForRenneRo
             ErrMsg = "参数为空！";
             try
             {
-                string CardNo = Functions.GetParamValue(hsParam, "CardNo").ToString();//卡号
-                string CardType = Functions.GetParamValue(hsParam, "CardType").ToString();//卡类型
-                string IDCardNO = Functions.GetParamValue(hsParam, "IDCardNO").ToString();//身份证号
+                string CardNo = Functions.GetParamValue(hsParam, "CardNo");//卡号
+                string CardType = Functions.GetParamValue(hsParam, "CardType");//卡类型
+                string IDCardNO = Functions.GetParamValue(hsParam, "IDCardNO");//身份证号
 
                 if (string.IsNullOrEmpty(CardNo) && string.IsNullOrEmpty(IDCardNO))
                     return "";
@@ -230,8 +230,8 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                     }
                 }
 
-                bool intRes = HISBussiness.OutpatientBussiness.CreateCardPatInfo(ref patient, null, UserId);
-                if (!intRes)
+                bool isCreated = OutpatientBussiness.CreateCardPatInfo(ref patient, null, UserId);
+                if (!isCreated)
                 {
                     ErrMsg = "患者开卡失败！";
                     return "";
@@ -425,16 +425,16 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                     depID = "ALL";
                 }
 
-                string isWhat = "1";//1：科室；2：医生；3：管理所属医生
+                string schemaType = "1";//排班类型，0科室/1医生
                 string doctID = Functions.GetParamValue(hsParam, "DoctID");//医生编码
                 if (string.IsNullOrEmpty(doctID))
                 {
-                    isWhat = "0";
+                    schemaType = "0";
                     doctID = "ALL";
                 }
 
                 string xmlAdd = "";
-                List<Neusoft.HISFC.Models.Registration.Schema> list = outPatientManage.GetArrmntList(typeID, depID, doctID, rankName, isWhat);//查询排班
+                List<Neusoft.HISFC.Models.Registration.Schema> list = outPatientManage.GetArrmntList(typeID, depID, doctID, rankName, schemaType);//查询排班
 
                 if (list != null && list.Count > 0)
                 {
@@ -657,7 +657,7 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                 {
                     regSchema = new Neusoft.HISFC.Models.Registration.Schema();
 
-                    bool r = outPatientManage.GetSchema(RegID, ref regSchema);
+                    outPatientManage.GetSchema(RegID, ref regSchema);
                 }
 
                 string typeID = TypeID;
@@ -761,8 +761,8 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                 } 
                 
                 Neusoft.HISFC.Models.Registration.Schema schemaTmp = new Neusoft.HISFC.Models.Registration.Schema();
-                bool b1 = outPatientManage.GetSchema(RegID, ref schemaTmp);
-                if (!b1 || string.IsNullOrEmpty(schemaTmp.Templet.ID))
+                bool success = outPatientManage.GetSchema(RegID, ref schemaTmp);
+                if (!success || string.IsNullOrEmpty(schemaTmp.Templet.ID))
                 {
                     ResCode = "-99";
                     ErrMsg = "参数不正确！获取医生排班信息失败！";
@@ -826,8 +826,8 @@ namespace HISPre.Bussiness.ServiceForRenneRo
                 register.DoctorInfo.Templet.Dept = schemaTmp.Templet.Dept;//科室
                 register.DoctorInfo.Templet.Doct = schemaTmp.Templet.Doct;//doctor
 
-                b1 = outPatientManage.QueryRegFee(IsFeeReg, IsBuyBL, ref register);//获取挂号费用
-                if (!b1)
+                success = outPatientManage.QueryRegFee(IsFeeReg, IsBuyBL, ref register);//获取挂号费用
+                if (!success)
                 {
                     ResCode = "-99";
                     ErrMsg = "参数不正确！获挂号费信息失败！";
