@@ -442,7 +442,7 @@ namespace HISPre.Bussiness.PelleVoService
                 cardInfo.Patient.Name = hs["PatientName"].ToString();
                 // Parsed with the current culture, so the birthday text must be in a format that
                 // culture accepts.
-                cardInfo.Patient.Birthday = DateTime.Parse((hs["Birthday"]).ToString());
+                cardInfo.Patient.Birthday = DateTime.Parse(hs["Birthday"].ToString());
                 // Any value other than "男" is stored as female.
                 cardInfo.Patient.Sex.ID = hs["Sex"].ToString() == "男" ? "M" : "F";
                 cardInfo.Patient.IDCard = hs["IdenNO"].ToString();
