@@ -11,7 +11,12 @@ fi
 if ! pg_lsclusters -h | grep -q '^15 *main'; then
   pg_createcluster 15 main >/dev/null
 fi
-pg_ctlcluster 15 main start 2>/dev/null || pg_ctlcluster 15 main status >/dev/null
+if ! pg_lsclusters -h | grep -q '^15 *main *[0-9]* *online'; then
+  # A server killed without shutting down leaves its socket lock behind, and while its pid lives on
+  # (as a zombie, or reused) a new server refuses to start on it.
+  rm -f /var/run/postgresql/.s.PGSQL.5432.lock
+  pg_ctlcluster 15 main start
+fi
 
 as_pg() { (cd / && runuser -u postgres -- "$@"); }
 for i in $(seq 1 30); do as_pg psql -qAtc 'select 1' >/dev/null 2>&1 && break; sleep 1; done
